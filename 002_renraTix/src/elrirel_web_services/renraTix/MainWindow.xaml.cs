@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace renraTix
+{
+    public partial class MainWindow
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace renraTix
+{
+    public partial class App
+    {
+    }
+}
