@@ -1,0 +1,4 @@
+namespace elrirelRestfulComLib
+{
+    public delegate void MessageHandler(object sender, string message);
+}
