@@ -1,0 +1,10 @@
+namespace elrirelEncryptedConnection
+{
+    public enum ProxyModes
+    {
+        NoProxy,
+        AnonymousCredentials,
+        WindowsAuthentication,
+        CustomCredentials
+    }
+}
