@@ -41,15 +41,26 @@ namespace tests
             }
             Assert.Equal("", aes.Encrypt(""));
             Assert.Equal("", aes.Decrypt(""));
+
+            aes.PaddingMode = PaddingMode.None;
+            var unpadded = aes.Encrypt("0123456789abcdef");
+            Assert.Equal(24, unpadded.Length); // one block, no padding block
+            Assert.Equal("0123456789abcdef", aes.Decrypt(unpadded));
         }
 
         [Fact]
         public void AesEncryptionRevisedCarriesSaltAndIvInTheCipherText()
         {
-            var cipherText = CreateRevised().Encrypt("hello");
+            var aes = CreateRevised();
+            var cipherText = aes.Encrypt("hello");
 
             Assert.Equal("hello", CreateRevised().Decrypt(cipherText));
-            Assert.NotEqual(cipherText, CreateRevised().Encrypt("hello"));
+            Assert.NotEqual(cipherText, aes.Encrypt("hello"));
+            aes.Decrypt(cipherText);
+            Assert.NotEqual(cipherText, aes.Encrypt("hello"));
+
+            aes.PaddingMode = PaddingMode.None;
+            Assert.Equal(88, aes.Encrypt("0123456789abcdef").Length); // salt, IV and one block
         }
 
         [Fact]

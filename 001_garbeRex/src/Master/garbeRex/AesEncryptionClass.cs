@@ -15,7 +15,7 @@ namespace garbeRex
         public int KeySize { get; set; }
         public int BlockSize { get; set; }
 
-        public PaddingMode PaddingMode { get; set; }
+        public PaddingMode PaddingMode { get; set; } = PaddingMode.PKCS7;
 
         public override string Encrypt(string plainText)
         {
@@ -56,7 +56,8 @@ namespace garbeRex
                                       {
                                           Mode = CipherMode.CBC,
                                           KeySize = KeySize,
-                                          BlockSize = BlockSize
+                                          BlockSize = BlockSize,
+                                          Padding = PaddingMode
                                       };
 
             byte[] initVectorBytes = Encoding.ASCII.GetBytes(InitVector);

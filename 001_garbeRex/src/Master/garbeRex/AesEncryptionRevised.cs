@@ -21,7 +21,7 @@ namespace garbeRex
         public int KeySize { get; set; }
         public int BlockSize { get; set; }
 
-        public PaddingMode PaddingMode { get; set; }
+        public PaddingMode PaddingMode { get; set; } = PaddingMode.PKCS7;
         public CipherMode CipherMode { get; set; }
 
        
@@ -31,10 +31,7 @@ namespace garbeRex
             string result;
             if (plainText.Length > 0)
             {
-                if (SaltValue == null)
-                {
-                    InitializeSaltAndIv();
-                }
+                InitializeSaltAndIv();
                 var plainTextBytes = Encoding.GetBytes(plainText);
                 result = EncryptBytes(plainTextBytes);
             }
@@ -106,7 +103,8 @@ namespace garbeRex
             {
                 Mode = CipherMode,
                 KeySize = KeySize,
-                BlockSize = BlockSize
+                BlockSize = BlockSize,
+                Padding = PaddingMode
             };
             var key = CreateKey(EncryptionPassphrase, SaltValue, Iterations, KeySize);
             return encryptor == false ?
