@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Net;
+using System.Web;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
@@ -295,7 +296,15 @@ namespace renraTix.ViewModels
                 var connector = new CommonElrirelConnector();
                 connector.Message += MessageReceived;
 
-                connector.MakeRequest(ServiceToTest, EnvironmentToTest, CreateElrirelRequestParameters(), GetWebProxy());
+                try
+                {
+                    connector.MakeRequest(ServiceToTest, EnvironmentToTest, CreateElrirelRequestParameters(), GetWebProxy());
+                }
+                catch (WebException ex)
+                {
+                    // No answer at all (name not resolved, connection refused): show it as the test's result
+                    AppendMessageToTestResult(ex.Message);
+                }
             }
 
             AppendMessageToTestResult("");
@@ -407,27 +416,27 @@ namespace renraTix.ViewModels
             }
             if (!string.IsNullOrEmpty(EdsKey))
             {
-                 parameters.Add("'EdsKey':'" + EdsKey + "'");
+                 parameters.Add("'EdsKey':'" + HttpUtility.JavaScriptStringEncode(EdsKey) + "'");
             }
             if (!string.IsNullOrEmpty(LastUpdatedDate))
             {
-                 parameters.Add("'lastUpdate':'" + LastUpdatedDate + "'");
+                 parameters.Add("'lastUpdate':'" + HttpUtility.JavaScriptStringEncode(LastUpdatedDate) + "'");
             }
             if (!string.IsNullOrEmpty(Application))
             {
-                parameters.Add("'applicationName':'" + Application + "'");
+                parameters.Add("'applicationName':'" + HttpUtility.JavaScriptStringEncode(Application) + "'");
             }
             if (!string.IsNullOrEmpty(VersionNumber))
             {
-                 parameters.Add("'versionNumber':'" + VersionNumber + "'");
+                 parameters.Add("'versionNumber':'" + HttpUtility.JavaScriptStringEncode(VersionNumber) + "'");
             }
             if (!string.IsNullOrEmpty(Login))
             {
-                parameters.Add("'Login':'" + Login + "'");
+                parameters.Add("'Login':'" + HttpUtility.JavaScriptStringEncode(Login) + "'");
             }
             if (!string.IsNullOrEmpty(Password))
             {
-                parameters.Add("'Password':'" + Password + "'");
+                parameters.Add("'Password':'" + HttpUtility.JavaScriptStringEncode(Password) + "'");
             }
 
             var finalResult = String.Join(",", parameters);
