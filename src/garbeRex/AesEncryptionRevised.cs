@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Security.Cryptography;
-using System.Security.Policy;
 
 namespace garbeRex
 {
@@ -45,15 +44,15 @@ namespace garbeRex
 
         private void InitializeSaltAndIv()
         {
-            var spec = new RijndaelManaged
+            var rijndaelManaged = new RijndaelManaged
             {
                 KeySize = KeySize,
                 BlockSize = BlockSize
             };
-            spec.GenerateIV();
-            spec.GenerateKey();
-            InitVector = spec.IV;
-            SaltValue = spec.Key;
+            rijndaelManaged.GenerateIV();
+            rijndaelManaged.GenerateKey();
+            InitVector = rijndaelManaged.IV;
+            SaltValue = rijndaelManaged.Key;
         }
 
         protected override string ConvertEncryptedBytesToString(byte[] cipherBytes)
